@@ -1,0 +1,24 @@
+namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
+{
+    using System.Collections.Generic;
+    using IFaces;
+    using Objects;
+
+    internal static class ActorDefaults
+    {
+        /// <summary>
+        /// Pass-through behaviour: returns the input unchanged as a one-element sequence.
+        /// </summary>
+        public static IEnumerable<SheetPartOrderLink> PassOrderLink(SheetPartOrderLink orderLink)
+        {
+            var orderLinks = new List<SheetPartOrderLink> { orderLink };
+            return orderLinks;
+        }
+
+        public static IEnumerable<SheetPart> PassSheetPart(SheetPart sheetPart)
+        {
+            var sheetParts = new List<SheetPart> { sheetPart };
+            return sheetParts;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using Ixvera.Dorronex.Sheela.Lib.Values;
+
+namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
+{
+    /// <summary>
+    /// Immutable pick settings for a sheet part: its feed edge, media description and media source.
+    /// </summary>
+    class PickActorSheetPartParameters
+    {
+        public MediaFeedEdge FeedEdge { get; }
+        public MediaDescription MediaDesciption { get; }
+        public MediaSource MediaSource { get; }
+
+        public PickActorSheetPartParameters(MediaFeedEdge feedEdge, MediaDescription mediaDesciption, MediaSource mediaSource)
+        {
+            FeedEdge = feedEdge;
+            MediaDesciption = mediaDesciption;
+            MediaSource = mediaSource;
+        }
+    }
+}
