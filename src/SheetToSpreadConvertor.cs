@@ -140,7 +140,7 @@ namespace Ixvera.Dorronex.Sheela.Lib
         /// </summary>
         public SpreadRenderingWithAssociatedSheets Get()
         {
-            _log.Trace2();
+            _log.Trace2("");
             // SortedDictionary keys come out in ascending order, so cands.First() is the lowest
             // spread id. Copying the keys lets the entry be removed afterwards.
             var cands = new List<int>(_spreadSheetMapping.Keys);

@@ -17,7 +17,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
 
         public Extractor()
         {
-            log.Trace2();
+            log.Trace2("");
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
 
         public void ToPick(Simulator.Actions.PickActorData data)
         {
-            log.Trace2();
+            log.Trace2("");
 
             ObjectHistory oh = new ObjectHistory
             {
@@ -61,7 +61,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
 
         public void ToPrint(Simulator.Actions.PrintActorData data)
         {
-            log.Trace2();
+            log.Trace2("");
 
             Objects.SheetPart sheetPart = data.InSheetPart;
             Objects.Imposition imposition = sheetPart.Sheet.Imposition;
@@ -112,7 +112,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
         /// </summary>
         public void ToProject(Simulator.Actions.ToProjectData data)
         {
-            log.Trace2();
+            log.Trace2("");
             ObjectHistory projectionObjectHistory = new ObjectHistory
             {
                 Type = "Projection"
@@ -130,7 +130,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
 
         public void ToNumber(Simulator.Actions.ToNumberData data)
         {
-            log.Trace2();
+            log.Trace2("");
 
             ObjectHistory oh;
             objectHistories.TryGetValue(data.SheetPart.Id, out oh);
@@ -186,7 +186,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
         /// </summary>
         public void ToReallyLeaf(Simulator.Actions.ReallyLeafActorData data)
         {
-            log.Trace2();
+            log.Trace2("");
 
             ObjectHistory leafList = new ObjectHistory
             {
@@ -275,7 +275,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
         /// </summary>
         public void ToFold(Simulator.Actions.FoldActorData data)
         {
-            log.Trace2();
+            log.Trace2("");
 
             Objects.SheetPart inSheetPart = data.InSheetPart;
             Objects.SheetPart outSheetPart0 = data.OutSheetParts[0];
@@ -410,7 +410,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
         /// </summary>
         public void ToStitch(Simulator.Actions.StitchActorData data)
         {
-            log.Trace2();
+            log.Trace2("");
 
             Objects.SheetPart sheetPart = data.InSheetPart;
             List<Values.StapleSpec> staples = data.StitchActorSheetPartParameters.Staples;
@@ -447,7 +447,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
 
         public void ToTrim(Simulator.Actions.TrimActorData data)
         {
-            log.Trace2();
+            log.Trace2("");
 
             ObjectHistory oh = objectHistories[data.InSheetPart.Id];
 
@@ -704,7 +704,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
 
         public void ToPunch(Simulator.Actions.PunchActorData data)
         {
-            log.Trace2();
+            log.Trace2("");
 
             ObjectHistory oh = objectHistories[data.InSheetPart.Id];
 

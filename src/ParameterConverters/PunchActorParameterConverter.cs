@@ -36,7 +36,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters {
         // orientated sheet part size.
         ParLine parLine = PunchingParLineConverter.GetPunchingParline( punchings.PunchPosition, sheetPart.Size );
         // The force-override flag is always false here.
-        var parameters = new PunchActorSheetPartParameters( punchings, parLine, punchingsForceOverride: false );
+        var parameters = new PunchActorSheetPartParameters( punchings, parLine, prePunched: false );
         return parameters;
       };
     }

@@ -44,8 +44,8 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters {
 
         FoldLine[] foldLines = FoldCatalog.ApplyTo( overridedFolding, sheetPart.Size, sheetPart.SheetSettings.MediaFeedEdge );
         return new SheetFoldActorSheetPartParameters(
-          overrulingFlag: sheetPart.SheetSettings.Folding.HasValue,
-          overrulingFolding: overrulingFolding,
+          onSheet: sheetPart.SheetSettings.Folding.HasValue,
+          foldSpec: overrulingFolding,
           foldLines: foldLines );
       };
 

@@ -213,7 +213,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters
         /// <summary>
         /// Returns the margin to remove from each edge. In target mode, a 210 part with a 148
         /// target trimmed on both sides gives (210-148)/2 = 31. A null height stays null, and the
-        /// Bottom and Left lines are then left out.
+        /// Bottom and Up lines are then left out.
         /// </summary>
         private static TrimSize CalculateTrimSize(Size sheetPartSize, TrimSize trimSize, bool shouldTrimFourSides)
         {
@@ -257,7 +257,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters
         }
 
         /// <summary>
-        /// Each point places a trim line at a margin from its edge. The Bottom and Left lines exist
+        /// Each point places a trim line at a margin from its edge. The Bottom and Up lines exist
         /// only when a height margin is known, so callers that remove keys must allow for them
         /// being absent.
         /// </summary>
@@ -266,12 +266,12 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters
             Dictionary<Direction, Point> parLines = new Dictionary<Direction, Point>();
             
             parLines.Add( Direction.Right, new Point(sheetPartSize.Width - trimDiff.Width, Length.ZeroPT) );
-            parLines.Add( Direction.Up, new Point(trimDiff.Width, sheetPartSize.Height) );
+            parLines.Add( Direction.Left, new Point(trimDiff.Width, sheetPartSize.Height) );
 
             if (trimDiff.Height != null)
             {
                 parLines.Add(Direction.Bottom, new Point(sheetPartSize.Width,  sheetPartSize.Height - trimDiff.Height) );
-                parLines.Add(Direction.Left, new Point(Length.ZeroPT, trimDiff.Height));
+                parLines.Add(Direction.Up, new Point(Length.ZeroPT, trimDiff.Height));
             }
 
             return parLines;

@@ -45,7 +45,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator
         {
             _orderChains = new List<OrderChain>();
             _topChainOfStack = new Dictionary<string, OrderChain>();
-            _inputLocation = new Location();
+            _inputLocation = new Location(null);
         }
 
         public List<SheetPart> GetNextSheetParts()

@@ -15,7 +15,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator
 
         public Simulator(IInputLocation inputLocation, ISheetEnumerator sheetEnumerator)
         {
-            log.Trace2();
+            log.Trace2("");
             _inputLocation = inputLocation;
             _sheetEnumerator = sheetEnumerator;
             _currentSheet = null;
@@ -23,12 +23,12 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator
         }
 
         /// <summary>
-        /// Returns a finished sheet if one is ready; otherwise drives the input location until it
-        /// produces or finishes, then tries once more.
+        /// Returns a finished sheet if one is ready; otherwise drives the input location one step,
+        /// then tries once more.
         /// </summary>
         public SheetResult GetNextSheet()
         {
-            log.Trace2();
+            log.Trace2("");
             var sheetResult = ProduceNextSheetResult();
             if (sheetResult.SheetAvailability == SheetAvailability.SheetAvailable)
             {
@@ -37,13 +37,9 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator
         
             if (!_finished)
             {
-                var availability = _inputLocation.Produce();
-                // Produce is called until it reports something other than NotAvailable; this loop
-                // does not end while it keeps returning NotAvailable.
-                while (availability == Availability.NotAvailable)
-                {
-                    availability = _inputLocation.Produce();
-                }
+                // One step per call: an open deliverset that can make no progress answers
+                // NotYetAvailable, and the caller is told below that more pages are needed.
+                var availability = _inputLocation.Produce(null);
 
                 _inputLocation.RemoveAllSheetParts();
                 if (availability == Availability.Finished)
