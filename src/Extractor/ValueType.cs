@@ -2,11 +2,12 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
 {
     /// <summary>
     /// What an attribute or render instruction stands for. Validity is the page content: a face is
-    /// printed when it carries content of a valid size.
+    /// printed when it carries content of a valid size. Zero is left to attributes that set no type,
+    /// such as a leaf's, so that they never count as content.
     /// </summary>
     public enum ValueType
     {
-        Content,
+        Content = 1,
         Validity = Content,
         PageNumber,
         Marker,
