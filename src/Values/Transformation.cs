@@ -21,10 +21,6 @@ namespace Ixvera.Dorronex.Sheela.Lib.Values
 
         public Translation Dy(Length dy) => new Translation(X, Y + dy);
 
-        public override bool Equals(object obj) => obj is Translation other && X == other.X && Y == other.Y;
-
-        public override int GetHashCode() => X.GetHashCode() * 397 ^ Y.GetHashCode();
-
         public override string ToString() => $"T({X}, {Y})";
     }
 
