@@ -143,8 +143,8 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
 
 		/// <summary>
 		/// Raises events depth-first. An object's own properties come before its transitions, and a
-		/// transition's children come before its parameters. A transition's parameters therefore
-		/// arrive after its children have moved the current face.
+		/// transition's parameters come before its children, so they arrive while the transition's
+		/// own face is current.
 		/// </summary>
 		void DoTraverse (ObjectHistory objectHistory)
 		{
@@ -159,9 +159,9 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
 		{
 			OnTransition (transition);
 
-			transition.Children.ForEach (DoTraverse);
-
 			transition.Parameters.ForEach (OnAttribute);
+
+			transition.Children.ForEach (DoTraverse);
 		}
 
 		void OnObjectHistory (ObjectHistory objectHistory)

@@ -14,13 +14,13 @@ namespace Ixvera.Dorronex.Sheela.Lib.IFaces
 
         public SheetPartOrderLink(SheetPartId first, SheetPartId second, string stackId)
         {
+            First = first;
+            Second = second;
+            StackId = stackId;
             if (First == SheetPartId.Bottom || Second == SheetPartId.Top)
             {
                 throw new InvalidOperationException($"Invalid SheetPartOrderLink: {this}");
             }
-            First = first;
-            Second = second;
-            StackId = stackId;
         }
 
         protected bool Equals(SheetPartOrderLink other)

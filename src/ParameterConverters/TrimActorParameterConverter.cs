@@ -235,20 +235,19 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters
 
         /// <summary>
         /// Does the same as CalculateTrimSize for a part rotated by 90 degrees. Here
-        /// shouldTrimFourSides decides the divisor for height rather than width.
+        /// shouldTrimFourSides decides the divisor for height rather than width. Without a height
+        /// the part's width is not trimmed.
         /// </summary>
         private static TrimSize CalculateTrimSizeRotate90(Size sheetPartSize, TrimSize trimSize, bool shouldTrimFourSides)
         {
-            // Swap width and height -> rotation by 90 degree
-            TrimSize rotatedTrimSize = new TrimSize(trimSize.TrimToTarget, trimSize.Height ?? Length.ZeroPT, trimSize.Width);
-
-            TrimSize rotatedTrimmedTrimSize = ClipMaxTrimSize(sheetPartSize, rotatedTrimSize, shouldTrimFourSides: shouldTrimFourSides);
-            TrimSize currentTrimSize = new TrimSize(false, rotatedTrimmedTrimSize.Width, rotatedTrimmedTrimSize.Height);
+            // Clip in the unrotated frame, then swap width and height -> rotation by 90 degree
+            TrimSize trimmedTrimSize = ClipMaxTrimSize(sheetPartSize.Swapped(), trimSize, shouldTrimFourSides: shouldTrimFourSides);
+            TrimSize currentTrimSize = new TrimSize(false, trimmedTrimSize.Height ?? (trimSize.TrimToTarget ? sheetPartSize.Width : Length.ZeroPT), trimmedTrimSize.Width);
             
             if (trimSize.TrimToTarget)
             {
                 currentTrimSize.Width = (sheetPartSize.Width - currentTrimSize.Width) / 2;
-                if (trimSize.Height != null)
+                if (currentTrimSize.Height != null)
                 {
                     currentTrimSize.Height = (sheetPartSize.Height - currentTrimSize.Height) / (shouldTrimFourSides ? 2 : 1);
                 }

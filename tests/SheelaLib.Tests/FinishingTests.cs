@@ -108,6 +108,17 @@ namespace SheelaLib.Tests
             AssertBoxes(Marks(rendering.Front, "trim_preview"), "10 0 10 297", "200 0 200 297", "0 10 210 10", "0 287 210 287");
         }
 
+        [Fact]
+        public void TrimmingToATargetWithoutAHeightLeavesTheWidthOfALandscapePart()
+        {
+            var trimming = new Trimming(false, new TrimSize(true, new Length(190), null));
+            var rendering = Flatten(Assert.Single(Run(Deliverset(trimming: trimming), Pages(2, Sheet(feedEdge: MediaFeedEdge.LongEdgeFed)))));
+
+            // The trim width runs across the turned part: 297 x 210 keeps its 297 and loses 10 mm at top and bottom.
+            var leaf = Assert.Single(rendering.LeafList);
+            Assert.Equal("0 10 297 200", Box(leaf.Transformation.Transform(leaf.Size.AsRectangle())));
+        }
+
         [Theory]
         [InlineData(false, 10, 20)]
         [InlineData(true, 190, 257)]

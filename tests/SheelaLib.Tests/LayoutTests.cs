@@ -4,6 +4,7 @@ using System.Linq;
 using Ixvera.Dorronex.Sheela.Lib;
 using Ixvera.Dorronex.Sheela.Lib.IFaces;
 using Ixvera.Dorronex.Sheela.Lib.Objects;
+using Ixvera.Dorronex.Sheela.Lib.Simulator.Imposers;
 using Ixvera.Dorronex.Sheela.Lib.Values;
 using Ixvera.Dorronex.Sheela.RenderValues;
 using Xunit;
@@ -94,6 +95,13 @@ namespace SheelaLib.Tests
         }
 
         [Fact]
+        public void AnOrderLinkThatLeavesTheBottomOrReachesTheTopThrows()
+        {
+            Assert.Throws<InvalidOperationException>(() => new SheetPartOrderLink(SheetPartId.Bottom, new SheetPartId(1), "Stack"));
+            Assert.Throws<InvalidOperationException>(() => new SheetPartOrderLink(new SheetPartId(1), SheetPartId.Top, "Stack"));
+        }
+
+        [Fact]
         public void AFaceWithoutPagesIsNotReportedAsPrinted()
         {
             var rendering = Flatten(Assert.Single(Run(Deliverset(booklet: default(BookletLayout)), Pages(1, Sheet(A3)))));
@@ -161,6 +169,27 @@ namespace SheelaLib.Tests
             var coverSheet = front ? sheets.First() : sheets.Last();
             Assert.Equal(front ? MediaOrigin.Front : MediaOrigin.Back, coverSheet.MediaSource.Origin);
             Assert.Equal(sheets.Select(s => s == coverSheet ? "Red" : "White"), sheets.Select(s => s.MediaDescription.Color));
+        }
+
+        [Fact]
+        public void ABackCoverKeepsItsTwoPagesWhenTheFrontCoverIsMadeInTheSameCall()
+        {
+            var media = new MediaDescription(A4, color: "Red");
+            var imposer = new CoverImposer(() => new CoverImposerParameters(
+                new Cover(CoverPlexity.OneSided, media), MediaOrigin.Front, new Cover(CoverPlexity.TwoSided, media), MediaOrigin.Back));
+            imposer.InputQueue = new PlacementQueue(new Sink());
+            imposer.OutputQueue = new PlacementQueue(new Sink());
+            foreach (var page in Pages(3))
+            {
+                ((PlacementQueue)imposer.InputQueue).Enqueue(Placement.Empty.With(page));
+            }
+            ((PlacementQueue)imposer.InputQueue).Finish(true);
+
+            imposer.NewPlacementsAvailable();
+
+            var placements = ((PlacementQueue)imposer.OutputQueue).Dequeue(4).ToList();
+            Assert.Equal(new[] { 1, 2, 3 }, placements.Select(p => p.PageSettings.PdlPageId));
+            Assert.Equal(new[] { false, true, true }, placements.Select(p => p.ForceToLastLeaf));
         }
 
         [Theory]
@@ -290,6 +319,15 @@ namespace SheelaLib.Tests
             boxes.OrderBy(b => Math.Round(b.LowerLeft.X.AsPT, 2)).ThenBy(b => Math.Round(b.LowerLeft.Y.AsPT, 2)).ToList();
 
         private static Content Fit() => Content().WithAutomaticZoom();
+
+        // Takes the place of the next imposer, so a test decides when the cover imposer runs.
+        private class Sink : IPlacementConsumer
+        {
+            public IPlacementInputQueue InputQueue { get; set; }
+            public void NewPlacementsAvailable() { }
+            public void Start(bool firstSetOfJob) { }
+            public void Finish(bool lastSetOfJob) { }
+        }
 
         private static Rectangle Mm(double left, double bottom, double right, double top) =>
             new Rectangle(new Point(new Length(left), new Length(bottom)), new Point(new Length(right), new Length(top)));

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Ixvera.Dorronex.Sheela.Lib;
+using Ixvera.Dorronex.Sheela.Lib.Extractor;
 using Ixvera.Dorronex.Sheela.Lib.IFaces;
 using Ixvera.Dorronex.Sheela.Lib.Logging;
 using Ixvera.Dorronex.Sheela.Lib.Objects;
@@ -112,6 +113,20 @@ namespace SheelaLib.Tests
             Assert.Empty(PageIds(last.Back));
             Assert.Single(Marks(last.Back));
             Assert.False(last.Back.Imposition.HasPdlContent);
+        }
+
+        [Fact]
+        public void ATransitionsOwnContentIsPrintedOnItsOwnFaceWhateverItsChildrenTurnTo()
+        {
+            var child = new ObjectHistory();
+            child.Transitions.Add(new Transition { ApplyOnFace = Face.Back });
+            var transition = new Transition { ApplyOnFace = Face.Front };
+            transition.Children.Add(child);
+            transition.Parameters.Add(new Ixvera.Dorronex.Sheela.Lib.Extractor.Attribute { Type = ValueType.Validity, Size = A4 });
+            var history = new ObjectHistory();
+            history.Transitions.Add(transition);
+
+            Assert.Equal(Face.Front, PrintedFacesQuery.Create().Start(history));
         }
 
         [Fact]

@@ -56,8 +56,8 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Imposers
 
                     var scaledSize = contentSize * scaling;
                     var translation = Align.Calculate(canvasSize, scaledSize, context.PlacementTransformation,  alignment);
-                    // The translation is applied before the scaling in this step, and it is
-                    // computed from the already scaled size.
+                    // The scaling applies first, so the translation, computed from the already
+                    // scaled size, is not scaled again.
                     var zoomTransformation = new Transformation(Translation.Origin(), Orientation.Rotate0).Translate(translation) * scaling;
                     
                     context.PlacementTransformations.Add(Tuple.Create("AlignmentAndZoomingImposer", zoomTransformation));

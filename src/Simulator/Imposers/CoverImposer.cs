@@ -75,9 +75,9 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Imposers
                 OutputQueue.Enqueue(placement);
             }
 
-            // Body pages pass through one per call, always keeping the last two unless the input
-            // is finished, so the back cover can still take them.
-            if (InputQueue.Count > 2 ||  InputQueue.Count > 0 && InputQueue.IsFinished)
+            // Body pages pass through one per call, always keeping the last two until the input
+            // is finished and the back cover has taken them.
+            if (InputQueue.Count > 2 ||  InputQueue.Count > 0 && InputQueue.IsFinished && !BackCoverStillToDo())
             {
                 ProcessBody();
                 result = true;
