@@ -177,17 +177,19 @@ namespace SheelaLib.Tests
             var media = new MediaDescription(A4, color: "Red");
             var imposer = new CoverImposer(() => new CoverImposerParameters(
                 new Cover(CoverPlexity.OneSided, media), MediaOrigin.Front, new Cover(CoverPlexity.TwoSided, media), MediaOrigin.Back));
-            imposer.InputQueue = new PlacementQueue(new Sink());
-            imposer.OutputQueue = new PlacementQueue(new Sink());
+            var input = new PlacementQueue(new Sink());
+            var output = new PlacementQueue(new Sink());
+            imposer.InputQueue = input;
+            imposer.OutputQueue = output;
             foreach (var page in Pages(3))
             {
-                ((PlacementQueue)imposer.InputQueue).Enqueue(Placement.Empty.With(page));
+                input.Enqueue(Placement.Empty.With(page));
             }
-            ((PlacementQueue)imposer.InputQueue).Finish(true);
+            input.Finish(true);
 
             imposer.NewPlacementsAvailable();
 
-            var placements = ((PlacementQueue)imposer.OutputQueue).Dequeue(4).ToList();
+            var placements = output.Dequeue(4).ToList();
             Assert.Equal(new[] { 1, 2, 3 }, placements.Select(p => p.PageSettings.PdlPageId));
             Assert.Equal(new[] { false, true, true }, placements.Select(p => p.ForceToLastLeaf));
         }
