@@ -26,16 +26,16 @@ namespace Ixvera.Dorronex.Sheela.Lib
                 case FinishingPosition.TopRightCorner:
                     throw new InvalidOperationException("Corner punch not supported");
                 case FinishingPosition.MiddleLeft:
-                    pl = new ParLine(new Point(Length.ZeroTMM, sheetSize.Height / 2) + new Point(punchShift, Length.ZeroTMM), Direction.HORIZONTAL);
+                    pl = new ParLine(new Point(Length.ZeroMM, sheetSize.Height / 2) + new Point(punchShift, Length.ZeroMM), Direction.HORIZONTAL);
                     break;
                 case FinishingPosition.MiddleRight:
-                    pl = new ParLine(new Point(sheetSize.Width, sheetSize.Height / 2) + new Point(-punchShift, Length.ZeroTMM), Direction.HORIZONTAL);
+                    pl = new ParLine(new Point(sheetSize.Width, sheetSize.Height / 2) + new Point(-punchShift, Length.ZeroMM), Direction.HORIZONTAL);
                     break;
                 case FinishingPosition.MiddleTop:
-                    pl = new ParLine(new Point(sheetSize.Width / 2, sheetSize.Height) + new Point(Length.ZeroTMM, -punchShift), Direction.VERTICAL);
+                    pl = new ParLine(new Point(sheetSize.Width / 2, sheetSize.Height) + new Point(Length.ZeroMM, -punchShift), Direction.VERTICAL);
                     break;
                 case FinishingPosition.MiddleBottom:
-                    pl = new ParLine(new Point(sheetSize.Width / 2, Length.ZeroTMM) + new Point(Length.ZeroTMM, punchShift), Direction.VERTICAL);
+                    pl = new ParLine(new Point(sheetSize.Width / 2, Length.ZeroMM) + new Point(Length.ZeroMM, punchShift), Direction.VERTICAL);
 
                     break;
                 case FinishingPosition.Middle:

@@ -77,7 +77,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters
                         // rather than dropping or adding staples.
                         if (_sessionStapling.StapleAmount != 1)
                             throw new InvalidOperationException("Only 1 staple supported");
-                        var staple = new StapleSpec(new Point(Length.ZeroTMM, sheetSize.Height)
+                        var staple = new StapleSpec(new Point(Length.ZeroMM, sheetSize.Height)
                                                                     + new Point(borderOffset, -borderOffset - stapleSize.Height),
                             face == Face.Recto, stapleSize, 0);
                         staples.Add(staple);
@@ -106,7 +106,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters
                         if (_sessionStapling.StapleAmount != 1)
                             throw new InvalidOperationException("Only 1 staple supported");
 
-                        staple = new StapleSpec(new Point(sheetSize.Width, Length.ZeroTMM)
+                        staple = new StapleSpec(new Point(sheetSize.Width, Length.ZeroMM)
                                                             + new Point(-borderOffset - stapleSize.Width, borderOffset),
                             face == Face.Recto, stapleSize, 0);
                         staples.Add(staple);
@@ -120,7 +120,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters
                         // On a 297 mm high sheet the middle is at 148.5 mm, so the lower staple
                         // spans 68.5 to 93.5 mm and the upper one spans 203.5 to 228.5 mm, leaving
                         // 110 mm between them.
-                        var leftMiddle = new Point(Length.ZeroTMM, sheetSize.Height / 2);
+                        var leftMiddle = new Point(Length.ZeroMM, sheetSize.Height / 2);
                         staple = new StapleSpec(leftMiddle
                                                             + new Point(borderOffset, -stapleLegendOffset - stapleSize.Height),
                             face == Face.Recto, stapleSize, 0);
@@ -170,7 +170,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters
                         if (_sessionStapling.StapleAmount != 2)
                             throw new InvalidOperationException("Only 2 staples supported");
 
-                        var bottomMiddle = new Point(sheetSize.Width / 2, Length.ZeroTMM);
+                        var bottomMiddle = new Point(sheetSize.Width / 2, Length.ZeroMM);
                         staple = new StapleSpec(bottomMiddle
                                                             + new Point(-stapleLegendOffset, borderOffset),
                             face == Face.Recto, stapleSize, 90);

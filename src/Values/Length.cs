@@ -25,7 +25,6 @@ namespace Ixvera.Dorronex.Sheela.Lib.Values
 
         public static Length ZeroPT => new Length(0, LengthUnit.PT);
         public static Length ZeroMM => new Length(0, LengthUnit.MM);
-        public static Length ZeroTMM => new Length(0, LengthUnit.MM);
 
         internal LengthUnit Unit { get; }
         public double AsPT { get; }
