@@ -37,22 +37,22 @@ namespace Ixvera.Dorronex.Sheela.Lib
                                 out IInputLocation lastLocation, out IDeliverSetConsumer pageConsumer)
         {
             ISheetPartProducer toPick = new ToPick(actionLog, sheetCreator, configurator.Pick.CreateSheetPartParameterConverter());
-            IActor toPrePunched = Optional.CreateOptionalSheetPartActor(new ToPunch(actionLog, configurator.PrePunched.CreateSheetPartParameterConverter()), configurator.PrePunched.Enabled());
-            IActor toPrint = new ToPrint(actionLog, configurator.Print.CreateSheetPartParameterConverter());
-            IActor toPunch = Optional.CreateOptionalSheetPartActor(new ToPunch(actionLog, configurator.Punch.CreateSheetPartParameterConverter()), configurator.Punch.Enabled());
-            IActor toStitch = Optional.CreateOptionalActor(new ToStitch(actionLog, configurator.Stitch.CreateSheetPartParameterConverter()), configurator.Stitch.Enabled());
-            IActor toSheetFold = Optional.CreateOptionalSheetPartActor(new ToSheetFold(actionLog, configurator.SheetFold.CreateSheetPartParameterConverter()), configurator.SheetFold.Enabled());
-            IActor toFold = Optional.CreateOptionalActor(new ToFold(actionLog, configurator.Fold.CreateSheetPartParameterConverter()), configurator.Fold.Enabled());
+            Actor toPrePunched = Optional.CreateOptionalSheetPartActor(new ToPunch(actionLog, configurator.PrePunched.CreateSheetPartParameterConverter()), configurator.PrePunched.Enabled());
+            Actor toPrint = new ToPrint(actionLog, configurator.Print.CreateSheetPartParameterConverter());
+            Actor toPunch = Optional.CreateOptionalSheetPartActor(new ToPunch(actionLog, configurator.Punch.CreateSheetPartParameterConverter()), configurator.Punch.Enabled());
+            Actor toStitch = Optional.CreateOptionalActor(new ToStitch(actionLog, configurator.Stitch.CreateSheetPartParameterConverter()), configurator.Stitch.Enabled());
+            Actor toSheetFold = Optional.CreateOptionalSheetPartActor(new ToSheetFold(actionLog, configurator.SheetFold.CreateSheetPartParameterConverter()), configurator.SheetFold.Enabled());
+            Actor toFold = Optional.CreateOptionalActor(new ToFold(actionLog, configurator.Fold.CreateSheetPartParameterConverter()), configurator.Fold.Enabled());
             // Trim appears twice, before and after cutting; the configurator chooses which
             // position is enabled.
-            IActor toTrimBeforeCut = Optional.CreateOptionalActor(new ToTrim(actionLog, configurator.Trim.CreateSheetPartParameterConverter()), configurator.Trim.EnabledBeforeCut());
-            IActor toCutHorizontal = Optional.CreateOptionalActor(new ToCut(actionLog, configurator.CutHorizontal.CreateOrderLinkParameterConverter(), configurator.CutHorizontal.CreateSheetPartParameterConverter()), configurator.CutHorizontal.Enabled());
-            IActor toCutVertical = Optional.CreateOptionalActor(new ToCut(actionLog, configurator.CutVertical.CreateOrderLinkParameterConverter(), configurator.CutVertical.CreateSheetPartParameterConverter()), configurator.CutVertical.Enabled());
+            Actor toTrimBeforeCut = Optional.CreateOptionalActor(new ToTrim(actionLog, configurator.Trim.CreateSheetPartParameterConverter()), configurator.Trim.EnabledBeforeCut());
+            Actor toCutHorizontal = Optional.CreateOptionalActor(new ToCut(actionLog, configurator.CutHorizontal.CreateOrderLinkParameterConverter(), configurator.CutHorizontal.CreateSheetPartParameterConverter()), configurator.CutHorizontal.Enabled());
+            Actor toCutVertical = Optional.CreateOptionalActor(new ToCut(actionLog, configurator.CutVertical.CreateOrderLinkParameterConverter(), configurator.CutVertical.CreateSheetPartParameterConverter()), configurator.CutVertical.Enabled());
             // Orientation runs twice with separate configurations: same-up flipped after cutting,
             // and fold edge last.
-            IActor toOrientateIfNeededSameUpFlipped = Optional.CreateOptionalActor(new ToOrientate(actionLog, configurator.OrientateSameUpFlipped.InitializeParametersSupplier(), configurator.OrientateSameUpFlipped.CreateSheetPartParameterConverter(), configurator.OrientateSameUpFlipped.CreateOrderLinkParameterConverter(), null), configurator.OrientateSameUpFlipped.Enabled());
-            IActor toTrimAfterCut = Optional.CreateOptionalActor(new ToTrim(actionLog, configurator.Trim.CreateSheetPartParameterConverter()), configurator.Trim.EnabledAfterCut());
-            IActor toOrientateIfNeededFoldedge = Optional.CreateOptionalActor(new ToOrientate(actionLog, configurator.OrientateFoldEdge.InitializeParametersSupplier(), configurator.OrientateFoldEdge.CreateSheetPartParameterConverter(), configurator.OrientateFoldEdge.CreateOrderLinkParameterConverter(), null), configurator.OrientateFoldEdge.Enabled());
+            Actor toOrientateIfNeededSameUpFlipped = Optional.CreateOptionalActor(new ToOrientate(actionLog, configurator.OrientateSameUpFlipped.InitializeParametersSupplier(), configurator.OrientateSameUpFlipped.CreateSheetPartParameterConverter(), configurator.OrientateSameUpFlipped.CreateOrderLinkParameterConverter(), null), configurator.OrientateSameUpFlipped.Enabled());
+            Actor toTrimAfterCut = Optional.CreateOptionalActor(new ToTrim(actionLog, configurator.Trim.CreateSheetPartParameterConverter()), configurator.Trim.EnabledAfterCut());
+            Actor toOrientateIfNeededFoldedge = Optional.CreateOptionalActor(new ToOrientate(actionLog, configurator.OrientateFoldEdge.InitializeParametersSupplier(), configurator.OrientateFoldEdge.CreateSheetPartParameterConverter(), configurator.OrientateFoldEdge.CreateOrderLinkParameterConverter(), null), configurator.OrientateFoldEdge.Enabled());
             ToProject toProject = new ToProject(actionLog, configurator.Project.CreateSheetPartParameterConverter());
             SinglePagePlacer toChimney = new SinglePagePlacer(actionLog, configurator.PageChimney.CreateAlignmentBoxSupplier(), configurator.PageChimney.CreateMarginEraseBoxSupplier());
             AbstractImposer mapperRotatePage = new RotatePageImposer();

@@ -23,7 +23,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
         private readonly string _id;
         private IInputLocation _input;
         private IOutputLocation _output;
-        private readonly IActor _actor;
+        private readonly Actor _actor;
         /// <summary>
         /// Makes sure the actor is initialized once, on the first Produce call, with that call's
         /// sheet settings.
@@ -38,7 +38,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
         /// Chains one actor between an input and an output location; both locations must be set
         /// before Produce or Finish is called.
         /// </summary>
-        public Action(string id, IActor actor)
+        public Action(string id, Actor actor)
         {
             _id = id;
             _actor = actor;

@@ -8,11 +8,11 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
     /// <summary>
     /// Wraps an actor so it can be turned off; when off, items pass through unchanged.
     /// </summary>
-    internal class Optional : IActor
+    internal class Optional : Actor
     {
         #region volatile data
 
-        private readonly IActor _actor;
+        private readonly Actor _actor;
         private readonly Func<SheetSettings, bool> _enabled;
         private readonly bool _isSheetPartActor;
 
@@ -24,7 +24,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
         /// The flag is fixed here, so the predicate ignores its settings and may be called with
         /// null.
         /// </summary>
-        public static Optional CreateOptionalActor(IActor actor, bool enabled)
+        public static Optional CreateOptionalActor(Actor actor, bool enabled)
         {
             return new Optional(false, actor, (s) => enabled);
         }
@@ -36,7 +36,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
             return new Optional(true, actor, enabled);
         }
 
-        private Optional(bool isSheetPartActor, IActor actor, Func<SheetSettings, bool> enabled)
+        private Optional(bool isSheetPartActor, Actor actor, Func<SheetSettings, bool> enabled)
         {
             _isSheetPartActor = isSheetPartActor;
             _actor = actor;

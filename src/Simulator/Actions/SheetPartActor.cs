@@ -7,7 +7,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
     /// Base for actors that only change sheet parts: initialization does nothing and order links
     /// pass unchanged; both are sealed.
     /// </summary>
-    internal abstract class SheetPartActor : IActor
+    internal abstract class SheetPartActor : Actor
     {
         public sealed override void Initialize(SheetSettings sheetSettings)
         {

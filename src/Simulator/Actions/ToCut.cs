@@ -13,7 +13,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
     /// Each piece spans from the previous cut line up to the next one.
     /// </summary>
     internal class ToCut
-        : IActor
+        : Actor
     {
         private static readonly ILogger _log = Logger.Instance;
         private readonly IActionLog _actionLog;

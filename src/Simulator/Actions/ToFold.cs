@@ -12,7 +12,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
     /// Fold actor that splits a sheet part into two stacked halves and rewrites order links so the
     /// stacking order survives the fold.
     /// </summary>
-    class ToFold : IActor
+    class ToFold : Actor
     {
         private readonly IActionLog _actionLog;
         private readonly FoldActorSheetPartParametersSupplier _supplier;

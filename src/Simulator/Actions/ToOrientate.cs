@@ -44,7 +44,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
      * ToOrientate actor that shows us the right orientation of the sheets in a stack.
      */
     internal class ToOrientate
-        : IActor
+        : Actor
     {
         private readonly IActionLog _actionLog;
         /// <summary>

@@ -5,10 +5,9 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
     using Objects;
 
     /// <summary>
-    /// Despite its name this is an abstract class; every actor must handle both sheet parts and
-    /// order links.
+    /// Every actor must handle both sheet parts and order links.
     /// </summary>
-    internal abstract class IActor
+    internal abstract class Actor
     {
         public abstract void Initialize(SheetSettings sheetSettings);
         public abstract IEnumerable<SheetPart> ActSheetPart(SheetPart sheetPart);
