@@ -10,7 +10,7 @@ namespace Ixvera.Dorronex.Sheela.Lib
         /// The origin is at the left and bottom edges, so "Top" uses y = Height. For a 210 x 297 mm
         /// sheet, MiddleLeft gives the point (7, 148.5) mm.
         /// </summary>
-        internal static ParLine GetPunchingParline(FinishingPosition finishingPosition, Size sheetSize)
+        internal static ParLine GetPunchingParLine(FinishingPosition finishingPosition, Size sheetSize)
         {
             ParLine pl;
 

@@ -33,7 +33,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters
                 // The field is overwritten on each call and holds the punching of the last sheet
                 // part processed.
                 sessionPunching = enforcePunching.Punching;
-                var punchingParLine = PunchingParLineConverter.GetPunchingParline(sessionPunching.PunchPosition, sheetPart.Size);
+                var punchingParLine = PunchingParLineConverter.GetPunchingParLine(sessionPunching.PunchPosition, sheetPart.Size);
 
                 return new PunchActorSheetPartParameters(sessionPunching, punchingParLine, true);
             }

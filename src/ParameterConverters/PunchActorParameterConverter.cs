@@ -34,7 +34,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters {
 
         // The par line is derived from the converted position, not the raw one, so it matches the
         // orientated sheet part size.
-        ParLine parLine = PunchingParLineConverter.GetPunchingParline( punchings.PunchPosition, sheetPart.Size );
+        ParLine parLine = PunchingParLineConverter.GetPunchingParLine( punchings.PunchPosition, sheetPart.Size );
         // The pre-punched flag is always false here.
         var parameters = new PunchActorSheetPartParameters( punchings, parLine, prePunched: false );
         return parameters;
