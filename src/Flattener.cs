@@ -316,11 +316,11 @@ namespace Ixvera.Dorronex.Sheela.Lib
                 // We only support overlay marks, that are known for specific
                 if (attribute.MarkType != null && attribute.MarkType.Value.MarkPurpose == MarkPurpose.Overlay)
                 {
-                    renderInstructions = CreateRenderInstructionsTuple(new List<RenderInstruction>(), instructions);
+                    renderInstructions = CreateSheetFace(new List<RenderInstruction>(), instructions);
                 }
                 else
                 {
-                    renderInstructions = CreateRenderInstructionsTuple(instructions, new List<RenderInstruction>());
+                    renderInstructions = CreateSheetFace(instructions, new List<RenderInstruction>());
                 }
             }
 
@@ -388,11 +388,11 @@ namespace Ixvera.Dorronex.Sheela.Lib
                 // We only support overlay marks, that are known for specific
                 if (attribute.MarkType != null && attribute.MarkType.Value.MarkPurpose == MarkPurpose.Overlay)
                 {
-                    renderInstructions = CreateRenderInstructionsTuple(new List<RenderInstruction>(), instructions);
+                    renderInstructions = CreateSheetFace(new List<RenderInstruction>(), instructions);
                 }
                 else
                 {
-                    renderInstructions = CreateRenderInstructionsTuple(instructions, new List<RenderInstruction>());
+                    renderInstructions = CreateSheetFace(instructions, new List<RenderInstruction>());
                 }
             }
 
@@ -407,12 +407,12 @@ namespace Ixvera.Dorronex.Sheela.Lib
             };
         }
 
-        private static SheetFace CreateRenderInstructionsTuple(IEnumerable<RenderInstruction> item1, IEnumerable<RenderInstruction> item2)
+        private static SheetFace CreateSheetFace(IEnumerable<RenderInstruction> impositionInstructions, IEnumerable<RenderInstruction> sheetMarkInstructions)
         {
             return new SheetFace
             {
-                Imposition = new Imposition { RenderInstructions = item1 },
-                SheetMarks = new Imposition { RenderInstructions = item2 }
+                Imposition = new Imposition { RenderInstructions = impositionInstructions },
+                SheetMarks = new Imposition { RenderInstructions = sheetMarkInstructions }
             };
         }
 

@@ -285,36 +285,36 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
 
             Transition t = CreateTransition(data.ActorName, Values.Face.Both);
 
-            ObjectHistory sheetPartObjecHistory0 = new ObjectHistory
+            ObjectHistory sheetPartObjectHistory0 = new ObjectHistory
             {
                 Type = "SheetPart"
             };
 
             var sheetPartClipping0 = new Values.Rectangle(outSheetPart0.Size.AsRectangle());
-            sheetPartObjecHistory0.ClipPath = sheetPartClipping0;
-            sheetPartObjecHistory0.Transformations.Add(Tuple.Create(
+            sheetPartObjectHistory0.ClipPath = sheetPartClipping0;
+            sheetPartObjectHistory0.Transformations.Add(Tuple.Create(
                 data.ActorName,
                 outSheetPart0.TransformationSteps.Last()
             ));
 
-            t.Children.Add(sheetPartObjecHistory0);
+            t.Children.Add(sheetPartObjectHistory0);
             // Add throws if an output Id already has a history, unlike ToCut, which overwrites.
-            objectHistories.Add(outSheetPart0.Id, sheetPartObjecHistory0);
+            objectHistories.Add(outSheetPart0.Id, sheetPartObjectHistory0);
 
-            ObjectHistory sheetPartObjecHistory1 = new ObjectHistory
+            ObjectHistory sheetPartObjectHistory1 = new ObjectHistory
             {
                 Type = "SheetPart"
             };
 
             var sheetPartClipping1 = new Values.Rectangle(outSheetPart1.Size.AsRectangle());
-            sheetPartObjecHistory1.ClipPath = sheetPartClipping1;
-            sheetPartObjecHistory1.Transformations.Add(Tuple.Create(
+            sheetPartObjectHistory1.ClipPath = sheetPartClipping1;
+            sheetPartObjectHistory1.Transformations.Add(Tuple.Create(
                 data.ActorName,
                 outSheetPart1.TransformationSteps.Last()
             ));
 
-            t.Children.Add(sheetPartObjecHistory1);
-            objectHistories.Add(outSheetPart1.Id, sheetPartObjecHistory1);
+            t.Children.Add(sheetPartObjectHistory1);
+            objectHistories.Add(outSheetPart1.Id, sheetPartObjectHistory1);
             inSheetPartOh.Transitions.Add(t);
         }
 

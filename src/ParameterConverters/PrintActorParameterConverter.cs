@@ -23,7 +23,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters
             {
                 var sheetSettings = sheetPart.SheetSettings;
                 // Return the converted parameters
-                var printWaterMark = false;
+                var rotate180 = false;
                 var frontImageShift = ConvertImageShift(_deliversetSettings, sheetSettings, sheetSettings.FrontImageShift);
                 var backImageShift = ConvertImageShift(_deliversetSettings, sheetSettings, sheetSettings.BackImageShift);
 
@@ -43,7 +43,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters
                 // All four dummy strips use the same size.
                 var dummystripsSize = new Length(2);
 
-                return new PrintActorSheetPartParameters(printWaterMark,
+                return new PrintActorSheetPartParameters(rotate180,
                     frontImageShift,
                     backImageShift,
                     dummystripsSize, dummystripsSize, dummystripsSize, dummystripsSize,

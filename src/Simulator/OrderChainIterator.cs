@@ -107,12 +107,12 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator
         /// </summary>
         public void ProcessOrderLink(SheetPartOrderLink orderLink)
         {
-            OrderChain firstOrderChain = null;
+            OrderChain emptiedChainOfFirst = null;
             OrderChain chainOfFirst = null;
             if (orderLink.First != SheetPartId.Top)
             {
                 // An emptied chain can still be extended through its last delivered id.
-                firstOrderChain = _orderChains.Find(oc => oc.SheetParts.Count == 0 && oc.LastDelivered == orderLink.First);
+                emptiedChainOfFirst = _orderChains.Find(oc => oc.SheetParts.Count == 0 && oc.LastDelivered == orderLink.First);
                 chainOfFirst = _orderChains.Find(oc => oc.SheetParts.Count != 0 && oc.SheetParts.Last.Value == orderLink.First);
             
             }
@@ -125,9 +125,9 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator
 
             if (chainOfFirst == null)
             {
-                chainOfFirst = firstOrderChain;
+                chainOfFirst = emptiedChainOfFirst;
             }
-            else if (firstOrderChain != null)
+            else if (emptiedChainOfFirst != null)
             {
                 // The same First matching both an emptied chain and the end of another chain
                 // leaves the link ambiguous.

@@ -61,7 +61,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
         {
             var parameters = _supplier.Invoke(sheetSettings);
 
-            var sheet = _sheetCreator.CreateSheet(parameters.FeedEdge, parameters.MediaDesciption, parameters.MediaSource);
+            var sheet = _sheetCreator.CreateSheet(parameters.FeedEdge, parameters.MediaDescription, parameters.MediaSource);
             var sheetPart = new SheetPart(sheetSettings, new SheetPartId(sheet.Id), sheet, Orientation.Rotate0,
                 Translation.Origin(), sheet.FeedEdgeSize);
 

@@ -8,13 +8,13 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
     class PickActorSheetPartParameters
     {
         public MediaFeedEdge FeedEdge { get; }
-        public MediaDescription MediaDesciption { get; }
+        public MediaDescription MediaDescription { get; }
         public MediaSource MediaSource { get; }
 
-        public PickActorSheetPartParameters(MediaFeedEdge feedEdge, MediaDescription mediaDesciption, MediaSource mediaSource)
+        public PickActorSheetPartParameters(MediaFeedEdge feedEdge, MediaDescription mediaDescription, MediaSource mediaSource)
         {
             FeedEdge = feedEdge;
-            MediaDesciption = mediaDesciption;
+            MediaDescription = mediaDescription;
             MediaSource = mediaSource;
         }
     }

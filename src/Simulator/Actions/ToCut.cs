@@ -64,13 +64,13 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
         public override IEnumerable<SheetPart> ActSheetPart(SheetPart sheetPart)
         {
             var par = _sheetPartParameterSupplier.Invoke(sheetPart);
-            var passingOnThatSheet = par.CutLines;
-            if (passingOnThatSheet.Count == 0) 
+            var cutLines = par.CutLines;
+            if (cutLines.Count == 0) 
                 return ActorDefaults.PassSheetPart(sheetPart);
 
             // The pieces are built from consecutive lines, so the lines must be ascending;
             // unsorted lines would give negative widths.
-            passingOnThatSheet = passingOnThatSheet.OrderBy(pl => pl).ToList();
+            cutLines = cutLines.OrderBy(pl => pl).ToList();
             var cuttingDirection = par.CuttingDirection;
 
             // Only Right and Bottom are accepted, because only for them does the start lie at zero
@@ -81,7 +81,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
             var result = new List<SheetPart>();
             // The first piece is measured from the start edge, so on a 100 wide sheet cut at 30
             // and 70 the pieces are 30 wide at 0, then 40 wide at 30.
-            passingOnThatSheet.EachWithPreviousAndIndex(GetSmallestDistance(cuttingDirection, sheetPart), (cutLine, previousCutLine, i) =>
+            cutLines.EachWithPreviousAndIndex(GetSmallestDistance(cuttingDirection, sheetPart), (cutLine, previousCutLine, i) =>
             {
                 var newDistance = cutLine - previousCutLine;
                 result.Add(
@@ -94,7 +94,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
 
             // The last piece runs from the last cut line to the far edge; in the same example it
             // is 30 wide at 70, with id suffix 3.
-            var lastCutLine = passingOnThatSheet.Last();
+            var lastCutLine = cutLines.Last();
             var newDist2 = GetLargestDistance(cuttingDirection, sheetPart) - lastCutLine;
             result.Add(
                     sheetPart

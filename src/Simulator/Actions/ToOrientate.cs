@@ -58,14 +58,14 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
 
         public ToOrientate(
             // For audit purposes
-            IActionLog al,
+            IActionLog actionLog,
             OrientateActorInitializeParametersSupplier initializeParametersSupplier,
             OrientateActorSheetPartParametersSupplier sheetPartParameterSupplier,
             OrientateActorOrderLinkParametersSupplier orderLinkParameterSupplier,
             ISet<SheetPartId> state = null
             )
         {
-            _actionLog = al;
+            _actionLog = actionLog;
             _partsThatNeedAction = state ?? new HashSet<SheetPartId>();
             _sheetPartParameterSupplier = sheetPartParameterSupplier;
             _orderLinkParameterSupplier = orderLinkParameterSupplier;

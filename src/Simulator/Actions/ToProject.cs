@@ -263,13 +263,13 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
         /// </summary>
         private Transformation ApplyImageOffset(Point offset)
         {
-            Transformation timedTransformation = Transformation.Identity;
+            Transformation offsetTransformation = Transformation.Identity;
 
             if (offset != null)
             {
-                timedTransformation *= new Transformation(new Translation(new Length(offset.X), new Length(offset.Y)), Orientation.Rotate0);
+                offsetTransformation *= new Transformation(new Translation(new Length(offset.X), new Length(offset.Y)), Orientation.Rotate0);
             }
-            return timedTransformation;
+            return offsetTransformation;
         }
 
         private void PlaceThePages(SheetPart inSheetPart, Placement placementFront, Placement placementBack, LeafEdge leafEdge)

@@ -131,11 +131,11 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Imposers
             {
                 double xScale, yScale;
                 var translations = new Queue<Translation>();
-                var awkwardCanvas = context.Canvas.Size.Width > context.Canvas.Size.Height;
+                var landscapeCanvas = context.Canvas.Size.Width > context.Canvas.Size.Height;
                 // On a square grid or a landscape canvas the grid is used as given; on a portrait
                 // canvas rows and columns are exchanged, e.g. 2 up on a 210x297 canvas gives two
                 // 210x148.5 cells stacked vertically.
-                if (rows == columns || awkwardCanvas)
+                if (rows == columns || landscapeCanvas)
                 {
                     xScale = 1.0 / columns;
                     yScale = 1.0 / rows;
