@@ -72,7 +72,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
 
         public Availability Produce(SheetSettings sheetSettings)
         {
-            _log.Trace2("", "Produce", "C:\\agent01\\_work\\5\\s\\dorronex\\sheela\\SheelaLib\\src\\simulator\\actions\\ToPick.cs", 79);
+            _log.Trace2("");
             
             // Captured before Act, which creates a sheet; the link below reads CurrentSheetId
             // again after it. A zero id makes the chain start at Top.
