@@ -170,11 +170,9 @@ namespace Ixvera.Dorronex.Sheela.Lib
 
             _log.Trace3("Flatten imposition: " + objectHistory.Type);
             _log.Trace3("Associated transformations are");
-            var t = new List<Transformation>();
             foreach (var transformation in objectHistory.Transformations)
             {
                 _log.Trace3(transformation.Item1);
-                t.Add(transformation.Item2);
             }
             _log.Trace3("End list of Associated transformations");
 
@@ -222,11 +220,9 @@ namespace Ixvera.Dorronex.Sheela.Lib
 
             _log.Trace3("Flatten transition: " + transition.Action);
             _log.Trace3("Associated transformations are");
-            var t = new List<Transformation>();
             foreach (var transformation in transition.Transformations)
             {
                 _log.Trace3(transformation.Item1);
-                t.Add(transformation.Item2);
             }
             _log.Trace3("End list of Associated transformations");
 
@@ -363,7 +359,7 @@ namespace Ixvera.Dorronex.Sheela.Lib
                 // The attribute's own transformation is added as one more step, named after the
                 // attribute type.
                 var newContext =
-                    CalculateRenderContext(Tuple.Create(string.Format($"{attribute.Type}"), attribute.Transformation),
+                    CalculateRenderContext(Tuple.Create($"{attribute.Type}", attribute.Transformation),
                         c);
 
                 var instructions =
@@ -458,17 +454,15 @@ namespace Ixvera.Dorronex.Sheela.Lib
         }
 
         /// <summary>
-        /// This only writes to the log; the list t is filled but never read.
+        /// This only writes to the log.
         /// </summary>
         private void ShowRenderContext(RenderContext c)
         {
             _log.Trace3("Render context:");
             _log.Trace3("Associated transformations are");
-            var t = new List<Transformation>();
             foreach (var transformation in c.Transformations)
             {
                 _log.Trace3(transformation.Item1);
-                t.Add(transformation.Item2);
             }
             _log.Trace3("End list of Associated transformations");
         }

@@ -344,27 +344,24 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
         /// </summary>
         public Transition DrawToFold(Values.FoldLine foldLine, Objects.SheetPart sheetPart, Transition t)
         {
-            Values.FoldLine fl = foldLine;
-            Objects.SheetPart o = sheetPart;
-
             var position = Values.Transformation.Identity
-                * new Values.Translation(fl.Point.X, fl.Point.Y)
-                * DirectionToOrientation(fl.LineDirection);
+                * new Values.Translation(foldLine.Point.X, foldLine.Point.Y)
+                * DirectionToOrientation(foldLine.LineDirection);
 
             Values.Length length = Values.Length.ZeroPT;
 
-            switch (fl.LineDirection)
+            switch (foldLine.LineDirection)
             {
                 case Values.Direction.Left:
                 case Values.Direction.Right:
-                    length = o.Size.Height;
+                    length = sheetPart.Size.Height;
                     break;
                 case Values.Direction.Up:
                 case Values.Direction.Down:
-                    length = o.Size.Width;
+                    length = sheetPart.Size.Width;
                     break;
                 default:
-                    throw new InvalidOperationException("Unknown Direction " + fl.LineDirection);
+                    throw new InvalidOperationException("Unknown Direction " + foldLine.LineDirection);
             }
 
             t.Parameters.Add(new Attribute
@@ -378,7 +375,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
                     MarkPurpose = MarkPurpose.CropMarks,
                 },
                 Size = new Values.Size(
-                    o.Size.Width,
+                    sheetPart.Size.Width,
                     length
                 ),
                 Transformation = position
@@ -395,7 +392,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Extractor
                     MarkPurpose = MarkPurpose.CropMarks
                 },
                 Size = new Values.Size(
-                    o.Size.Width,
+                    sheetPart.Size.Width,
                     length
                 ),
                 Transformation = position

@@ -67,8 +67,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters
             }
             // Use a coordination system placed parallel to the printer to correct
             // with regards to the sheet origin
-            var correctedShift = (transformation * imageShift * transformation.Inverse()).Trans;
-            return correctedShift;
+            return (transformation * imageShift * transformation.Inverse()).Trans;
         }
 
         /// <summary>
@@ -158,12 +157,10 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters
             }
             orientationTransformation *= ApplyBarOffset(barParameters, barOffset);
 
-            var barSpec = new BarSpec(barParameters.Name,
+            return new BarSpec(barParameters.Name,
                 barParameters.Size,
                 orientationTransformation,
                 barParameters.Type);
-
-            return barSpec;
         }
 
         /// <summary>

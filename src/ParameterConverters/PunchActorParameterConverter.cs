@@ -36,8 +36,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters {
         // orientated sheet part size.
         ParLine parLine = PunchingParLineConverter.GetPunchingParLine( punchings.PunchPosition, sheetPart.Size );
         // The pre-punched flag is always false here.
-        var parameters = new PunchActorSheetPartParameters( punchings, parLine, prePunched: false );
-        return parameters;
+        return new PunchActorSheetPartParameters( punchings, parLine, prePunched: false );
       };
     }
   }

@@ -225,8 +225,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters
 
                 // The session stapling is passed on together with the staples, so every sheet
                 // reports the position converted from the first sheet.
-                var StitchActorSheetPartParameters = new StitchActorSheetPartParameters(_sessionStapling, staples);
-                return StitchActorSheetPartParameters;
+                return new StitchActorSheetPartParameters(_sessionStapling, staples);
             };
         }
     }

@@ -80,9 +80,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.ParameterConverters
             // with marks forced off.
             if (_deliversetSettings.PerfectBound)
             {
-                List<ParLine> lines = new List<ParLine>();
-                TrimSize trimmedTrimSize = trimSize;
-                return new TrimActorSheetPartParameters(lines, new Trimming(false, trimmedTrimSize));
+                return new TrimActorSheetPartParameters(new List<ParLine>(), new Trimming(false, trimSize));
             }
 
             TrimSize currentTrimSize;

@@ -39,12 +39,6 @@ namespace Ixvera.Dorronex.Sheela.Lib.Values
             AsPT = value * PointsPer(unit);
         }
 
-        public Length(Length other)
-        {
-            Unit = other.Unit;
-            AsPT = other.AsPT;
-        }
-
         private static double PointsPer(LengthUnit unit) => unit == LengthUnit.MM ? 72.0 / 25.4 : 1.0;
 
         private static Length FromPT(double pt, LengthUnit unit) => new Length(pt / PointsPer(unit), unit);

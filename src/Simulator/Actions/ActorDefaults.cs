@@ -11,14 +11,12 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
         /// </summary>
         public static IEnumerable<SheetPartOrderLink> PassOrderLink(SheetPartOrderLink orderLink)
         {
-            var orderLinks = new List<SheetPartOrderLink> { orderLink };
-            return orderLinks;
+            return new List<SheetPartOrderLink> { orderLink };
         }
 
         public static IEnumerable<SheetPart> PassSheetPart(SheetPart sheetPart)
         {
-            var sheetParts = new List<SheetPart> { sheetPart };
-            return sheetParts;
+            return new List<SheetPart> { sheetPart };
         }
     }
 }

@@ -92,11 +92,8 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
             {
                 translate = translate.TransOrient(new Translation(inSheetPart.Size.Width, inSheetPart.Size.Height), Orientation.Rotate180);
             }
-            var front = parameters.FrontImageShift;
-            var back = parameters.BackImageShift;
-
             // Replaces any imposition already set on this sheet.
-            sheet.Imposition = new Imposition(translate, front, back);
+            sheet.Imposition = new Imposition(translate, parameters.FrontImageShift, parameters.BackImageShift);
 
             // Output is the same instance as the input, so the log shows identical in and out
             // parts.

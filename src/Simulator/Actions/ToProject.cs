@@ -267,7 +267,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
 
             if (offset != null)
             {
-                offsetTransformation *= new Transformation(new Translation(new Length(offset.X), new Length(offset.Y)), Orientation.Rotate0);
+                offsetTransformation *= new Transformation(new Translation(offset.X, offset.Y), Orientation.Rotate0);
             }
             return offsetTransformation;
         }
@@ -407,8 +407,8 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
                 availableSheetPart = true;
             }
 
-            string inPartsNames = inSheetParts.Aggregate("", (string s, SheetPart i) => s + $"{i.ToString()}, ");
-            string outPartsNames = outSheetParts.Aggregate("", (string s, SheetPart i) => s + $"{i.ToString()}, ");
+            string inPartsNames = inSheetParts.Aggregate("", (string s, SheetPart i) => s + $"{i}, ");
+            string outPartsNames = outSheetParts.Aggregate("", (string s, SheetPart i) => s + $"{i}, ");
 
             if (inPartsNames != "")
                 _log.Trace3($"IN = {inPartsNames}");
@@ -427,7 +427,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Actions
                 _orderChainIterator.ProcessOrderLink(orderLink);
                 _output.AddOrderLink(orderLink);
             }
-            string inOrderLinks = outOrderLinks.Aggregate("", (string s, SheetPartOrderLink i) => s + $"{i.ToString()}, ");
+            string inOrderLinks = outOrderLinks.Aggregate("", (string s, SheetPartOrderLink i) => s + $"{i}, ");
             if (inOrderLinks != "")
                 _log.Trace3($"IN = {inOrderLinks}");
             _input.RemoveAllOrderLinks();

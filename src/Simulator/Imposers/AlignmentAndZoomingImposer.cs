@@ -90,8 +90,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Imposers
                 var alignmentPoint = AlignmentPoint(alignment, contentSize);
                 var sheetAlignmentPoint = AlignmentPoint(alignment, canvasSize);
                 var translationToDo = sheetAlignmentPoint - alignmentPoint;
-                var result = new Translation(translationToDo.X, translationToDo.Y);
-                return result;
+                return new Translation(translationToDo.X, translationToDo.Y);
             }
             private static Point AlignmentPoint(Alignment a, Size s)
             {

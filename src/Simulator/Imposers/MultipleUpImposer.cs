@@ -130,7 +130,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Imposers
             return firstPlacement.With(pageSettings).With(context =>
             {
                 double xScale, yScale;
-                var translations = new Queue<Translation>();
+                Queue<Translation> translations;
                 var landscapeCanvas = context.Canvas.Size.Width > context.Canvas.Size.Height;
                 // On a square grid or a landscape canvas the grid is used as given; on a portrait
                 // canvas rows and columns are exchanged, e.g. 2 up on a 210x297 canvas gives two
@@ -175,8 +175,6 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Imposers
         private static Queue<Translation> CalculateTranslations(Length width, Length height, LayoutDirection layoutDirection, int rows, int columns)
         {
             var translations = new Queue<Translation>();
-            var subWidth = width;
-            var subHeight = height;
 
             if (layoutDirection == LayoutDirection.XY)
             {
@@ -184,7 +182,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Imposers
                 {
                     for (var column = 0; column < columns; column++)
                     {
-                        translations.Enqueue(new Translation(subWidth *  column, subHeight * (rows - 1 - row)));
+                        translations.Enqueue(new Translation(width *  column, height * (rows - 1 - row)));
                     }
                 }
             }
@@ -194,7 +192,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Imposers
                 {
                     for (var row = 0; row < rows; row++)
                     {
-                        translations.Enqueue(new Translation(subWidth * column, subHeight * (rows - 1 - row)));
+                        translations.Enqueue(new Translation(width * column, height * (rows - 1 - row)));
                     }
                 }
             }
