@@ -77,7 +77,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Imposers
                     throw new NotImplementedException($"Cannot handle {combinationSize} up");
             }
 
-            var l = new List<Placement>();
+            var group = new List<Placement>();
             Placement prevInPlacement = null;
             // Grouping stops early at a page without content, a change of media description or a
             // page that must start a new leaf; that page stays queued for the next sheet.
@@ -97,7 +97,7 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Imposers
                     }
                 }
 
-                l.Add(InputQueue.Dequeue());
+                group.Add(InputQueue.Dequeue());
 
                 // A page without content is taken into the group but ends it, so it is always the
                 // last one on its sheet.
@@ -109,8 +109,8 @@ namespace Ixvera.Dorronex.Sheela.Lib.Simulator.Imposers
                 prevInPlacement = inPlacement;
             }
 
-            var outputPlacements = CreatePlacement(l, rows, columns, multipleUp.LayoutDirection);
-            OutputQueue.Enqueue(outputPlacements);
+            var outputPlacement = CreatePlacement(group, rows, columns, multipleUp.LayoutDirection);
+            OutputQueue.Enqueue(outputPlacement);
             
             return true;
         }
